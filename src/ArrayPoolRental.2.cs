@@ -1,0 +1,36 @@
+using System;
+using System.Buffers;
+
+namespace Lantenix.Common.Utilities
+{
+    public class ArrayPoolRental<T>
+    {
+        /// <summary>
+        /// The shared pool can return a longer array than minimalLenght, so callers must track the
+        /// length they actually use.
+        /// </summary>
+        public ArrayPoolRentalToken<T> Rent(int minimalLenght)
+        {
+            return new Utilities.ArrayPoolRentalToken<T>(ArrayPool<T>.Shared.Rent(minimalLenght), ArrayPool<T>.Shared);
+        }
+    }
+
+    public class ArrayPoolRentalToken<T> : IDisposable
+    {
+        private readonly ArrayPool<T> _rentedFrom;
+
+        public ArrayPoolRentalToken(T[] rentedArray, ArrayPool<T> rentedFrom)
+        {
+            RentedArray = rentedArray;
+            _rentedFrom = rentedFrom;
+        }
+
+        public T[] RentedArray { get; }
+
+        public void Dispose()
+        {
+            // RentedArray must not be used after this call.
+            _rentedFrom.Return(RentedArray);
+        }
+    }
+}

@@ -1,0 +1,63 @@
+using Lantenix.Common.ExtensionMethods;
+using System;
+using System.Collections.Generic;
+
+namespace Lantenix.Common.Utilities
+{
+    /// <summary>
+    /// Builds each missing value through the initializer on first request and keeps it until Clear
+    /// is called.
+    /// </summary>
+    public class CacheWithInitializer<TKey, TItem>
+    {
+        private readonly Func<TKey, TItem> _initializer;
+        private readonly IDictionary<TKey, TItem> _items = new Dictionary<TKey, TItem>();
+        private readonly object _lockObject = new object();
+
+        public CacheWithInitializer(Func<TKey, TItem> initializer)
+        {
+            _initializer = initializer;
+        }
+
+        public TItem this[TKey key]
+        {
+            get => GetItem(key);
+            set => _items.AddOrUpdate(key, value);
+        }
+
+        public void Clear()
+        {
+            lock (_lockObject)
+            {
+                _items.Clear();
+            }
+        }
+
+        /// <summary>
+        /// Returns the backing dictionary itself, so caller changes alter the cache.
+        /// </summary>
+        public IDictionary<TKey, TItem> GetAll() => _items;
+
+        public TItem GetItem(TKey key)
+        {
+            if (_items.TryGetValue(key, out TItem item))
+            {
+                return item;
+            }
+
+            lock (_lockObject)
+            {
+                // Checked again under the lock because another thread may have added the key
+                // meanwhile.
+                if (_items.TryGetValue(key, out item))
+                {
+                    return item;
+                }
+                // If the initializer throws, nothing is stored and the next request retries.
+                item = _initializer(key);
+                _items.Add(key, item);
+                return item;
+            }
+        }
+    }
+}

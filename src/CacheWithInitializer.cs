@@ -1,0 +1,65 @@
+/*
+ * Creates one value per key on first request with the supplied initializer and keeps it.
+ */
+using Lantenix.Common.ExtensionMethods;
+
+namespace Lantenix.Common.Utilities;
+
+public class CacheWithInitializer<TKey, TItem>
+{
+  private readonly Func<TKey, TItem> _initializer;
+
+  private readonly IDictionary<TKey, TItem> _items = new Dictionary<TKey, TItem>();
+
+  private readonly object _lockObject = new();
+
+  public CacheWithInitializer(Func<TKey, TItem> initializer)
+  {
+    _initializer = initializer;
+  }
+
+  public void Clear()
+  {
+    lock (_lockObject)
+    {
+      _items.Clear();
+    }
+  }
+
+  public IDictionary<TKey, TItem> GetAll()
+  {
+    // Returns the live dictionary, not a copy.
+    return _items;
+  }
+
+  public TItem GetItem(TKey key)
+  {
+    // This read skips the lock. The second lookup inside the lock stops two callers that both miss
+    // from running the initializer twice for one key.
+    if (_items.TryGetValue(key, out var item))
+    {
+      return item;
+    }
+
+    lock (_lockObject)
+    {
+      if (_items.TryGetValue(key, out item))
+      {
+        return item;
+      }
+
+      // If the initializer throws, nothing is added, so a later call retries it.
+      item = _initializer(key);
+      _items.Add(key, item);
+    }
+
+    return item;
+  }
+
+  public TItem this[TKey key]
+  {
+    get => GetItem(key);
+
+    set => _items.AddOrUpdate(key, value);
+  }
+}

@@ -1,0 +1,14 @@
+/*
+ * Turns a DateTimeOffset into a time-ordered Guid with one shared SequentialGuidProvider.
+ */
+namespace Lantenix.Common.Utilities;
+
+public static class DateTimeExtensions
+{
+  private static readonly SequentialGuidProvider _provider = new();
+
+  public static Guid ToGuid(this DateTimeOffset date)
+  {
+    return _provider.GetGuidValue(date);
+  }
+}

@@ -1,0 +1,11 @@
+/*
+ * Holds the counts one and two as named integers.
+ */
+namespace Lantenix.Common.Utilities;
+
+public static class Exactly
+{
+  public static int Once = 1;
+
+  public static int Twice = 2;
+}

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using System.Reflection;
+
+namespace Lantenix.Common.Utilities
+{
+    /// <summary>
+    /// Supplies the assemblies that type searches look through.
+    /// </summary>
+    public interface IAssemblyProvider
+    {
+        ICollection<Assembly> Get();
+    }
+}

@@ -1,0 +1,13 @@
+/*
+ * A paged source: total count, page size, and one page by non-negative index.
+ */
+namespace Lantenix.Common.Utilities;
+
+public interface IPageFetcher<T>
+{
+  int GetCount();
+
+  Page<T> GetPage(PositiveInteger pageIndex);
+
+  int PageSize { get; }
+}

@@ -1,0 +1,10 @@
+/*
+ * Loads at most maxItems items from startIndex and reports a maximum item count.
+ */
+namespace Lantenix.Common.Utilities;
+
+public interface IPageLoader<TTypeToLoad>
+{
+  int GetMaxItemCount();
+  IReadOnlyList<TTypeToLoad> Load(int startIndex, int maxItems);
+}

@@ -1,0 +1,9 @@
+/*
+ * Turns a value into a trace string; the JSON, friendly-name and null serializers implement it.
+ */
+namespace Lantenix.Common.Utilities;
+
+public interface ISerializeToTraceString
+{
+  string Serialize<T>(T value);
+}

@@ -1,0 +1,30 @@
+/*
+ * Provides an IThrottler that never limits: Throttle hands back one shared completed task holding
+ * a do-nothing disposable, and Close does nothing.
+ */
+using System;
+using System.Threading.Tasks;
+
+namespace Lantenix.Common.Utilities
+{
+    public class NullObjectThrottler : IThrottler
+    {
+        private Task<IDisposable> _null = Task.FromResult((IDisposable) new NullObjectDisposable());
+
+        public Task<IDisposable> Throttle()
+        {
+            return _null;
+        }
+
+        public void Close()
+        {
+        }
+
+        private class NullObjectDisposable : IDisposable
+        {
+            public void Dispose()
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Lantenix.Common.Utilities
+{
+    public static class ReadOnlyCollectionExtensions
+    {
+        /// <summary>
+        /// Passing a null comparer falls back to the default equality of T.
+        /// </summary>
+        public static MatchCollectionsResult<T> Match<T>(this IReadOnlyCollection<T> source,
+            IReadOnlyCollection<T> target,
+            IEqualityComparer<T> comparer = null)
+        {
+            var comparer1 = comparer ?? EqualityComparer<T>.Default;
+
+            // Join pairs each source item with every equal target, so duplicates give several
+            // pairs, e.g. one source and two equal targets give two matches.
+            return new MatchCollectionsResult<T>(
+                source.Join(target,
+                        x1 => x1,
+                        x2 => x2,
+                        (arg1, arg2) => (arg1, arg2),
+                        comparer1)
+                    .ToArray(),
+                source.Except(target, comparer1).ToArray(),
+                target.Except(source, comparer1).ToArray());
+        }
+    }
+}

@@ -1,0 +1,60 @@
+/*
+ * Builds Guids whose first six bytes record how far a timestamp lies through a fixed time window,
+ * followed by ten random bytes, so later timestamps give larger leading bytes.
+ */
+namespace Lantenix.Common.Utilities;
+
+public class SequentialGuidProvider
+{
+  private const int _numberOfSequenceBytes = 6;
+
+  private const int _permutationsOfAByte = 256;
+
+  private static readonly long _maximumPermutations = (long)Math.Pow(_permutationsOfAByte, _numberOfSequenceBytes);
+
+  private static readonly DateTimeOffset _sequencePeriodStart = new(2011, 11, 15, 0, 0, 0, TimeSpan.Zero);
+
+  private static readonly DateTimeOffset _sequencePeriodeEnd = new(2100, 1, 1, 0, 0, 0, TimeSpan.Zero);
+
+  public Guid GetGuidValue(DateTimeOffset value)
+  {
+    // A timestamp outside the window gets a fully random Guid and is not ordered.
+    if (value < _sequencePeriodStart || value >= _sequencePeriodeEnd)
+    {
+      return Guid.NewGuid();
+    }
+
+    return GetGuid(GetCurrentSequence(value));
+  }
+
+  private long GetCurrentSequence(DateTimeOffset now)
+  {
+    // This maps the elapsed fraction of the window onto 0 to 256^6. For example, a timestamp
+    // halfway through gives 140737488355328. The decimal division keeps the fraction from
+    // truncating to zero.
+    var result = (long)((now.Ticks - _sequencePeriodStart.Ticks) / (decimal)(_sequencePeriodeEnd - _sequencePeriodStart).Ticks
+      * _maximumPermutations);
+    return result;
+  }
+
+  private static Guid GetGuid(long sequence)
+  {
+    var bytes = GetSequenceBytes(sequence).Concat(GetGuidBytes()).ToArray();
+
+    var guid = new Guid(bytes);
+    return guid;
+  }
+
+  private static IEnumerable<byte> GetGuidBytes()
+  {
+    return Guid.NewGuid().ToByteArray().Take(10);
+  }
+
+  private static IEnumerable<byte> GetSequenceBytes(long sequence)
+  {
+    // On a little-endian machine this takes the six low-order bytes and reverses them, so the most
+    // significant byte comes first.
+    return BitConverter.GetBytes(sequence).Concat(new byte[_numberOfSequenceBytes]).Take(_numberOfSequenceBytes)
+      .Reverse();
+  }
+}

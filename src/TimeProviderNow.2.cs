@@ -1,0 +1,15 @@
+using System;
+
+namespace Lantenix.Common.Utilities
+{
+    /// <summary>
+    /// Local system time, including the local offset.
+    /// </summary>
+    public class TimeProviderNow : ITimeProvider
+    {
+        public DateTimeOffset Get()
+        {
+            return DateTimeOffset.Now;
+        }
+    }
+}
