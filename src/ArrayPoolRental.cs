@@ -9,6 +9,10 @@ namespace Lantenix.Common.Utilities
 {
 public class ArrayPoolRental<T> 
 {
+    /// <summary>
+    /// The shared pool can return a longer array than minimalLenght, so callers must track the
+    /// length they actually use.
+    /// </summary>
     public ArrayPoolRentalToken<T> Rent(int minimalLenght)
     {
         return new ArrayPoolRentalToken<T>(ArrayPool<T>.Shared.Rent(minimalLenght), ArrayPool<T>.Shared);
@@ -29,6 +33,7 @@ public class ArrayPoolRentalToken<T> : IDisposable
 
     public void Dispose()
     {
+        // RentedArray must not be used after this call.
         // Passing false skips clearing, so the old contents reach the next renter.
         _rentedFrom.Return(RentedArray, false);
     }

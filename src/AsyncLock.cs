@@ -10,6 +10,10 @@ using Lantenix.Common.Logging;
 
 namespace Lantenix.Common.Utilities
 {
+    /// <summary>
+    /// Non-reentrant async mutex. Calling Lock again from the same flow while holding a token waits
+    /// forever, since SemaphoreSlim has no owner.
+    /// </summary>
     public class AsyncLock
     {
         private static int _instances;
@@ -29,6 +33,7 @@ namespace Lantenix.Common.Utilities
 
         public async Task<LockToken> Lock()
         {
+            // Sequence number that only correlates the log lines of one acquisition.
             // Numbers this call as instance.count in the trace lines, so the before, inside and
             // released entries can be matched.
             var lockCount = _lockCount++;
@@ -56,6 +61,8 @@ namespace Lantenix.Common.Utilities
             public void Dispose()
             {
                 _log.This(() => $"[{_instance}.{_lockCount}] < lock released").Trace().Ignore();
+                // Each dispose releases one count, and the semaphore has no maximum. Disposing
+                // twice would let two holders in, so dispose each token once.
                 // Every Dispose releases once, so a token must be disposed exactly once.
                 _lock.Release();
             }

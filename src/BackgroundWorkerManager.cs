@@ -16,6 +16,10 @@ using Lantenix.Common.Logging;
 
 namespace Lantenix.Common.Utilities
 {
+    /// <summary>
+    /// Tracks running tasks by Task.Id under a throttle, and on Join waits for them plus any child
+    /// managers.
+    /// </summary>
     public class BackgroundWorkerManager : IDisposable
     {
         /// <summary>
@@ -23,6 +27,9 @@ namespace Lantenix.Common.Utilities
         /// trace lines.
         /// </summary>
         private static int _i;
+        /// <summary>
+        /// Per-instance number that only tags log lines.
+        /// </summary>
         public int Id { get; } = _i++;
 
         private readonly BackgroundWorkerManager[] _childs;
@@ -40,6 +47,8 @@ namespace Lantenix.Common.Utilities
             _log = log.For(this);
             _childs = childs;
             _throttler = throttler;
+            // Managed dispose closes the throttler first so no new work is admitted, then waits at
+            // most 10 seconds for tracked work. The finalizer path only closes the throttler.
             // Explicit Dispose closes the throttler and then blocks up to ten seconds on Join; the
             // finalizer path of LamdaDisposable only closes the throttler.
             _disposable = new LamdaDisposable(
@@ -55,6 +64,8 @@ namespace Lantenix.Common.Utilities
 
         public Task Add(Task task)
         {
+            // The given task is not started here, only tracked, so the caller must already have
+            // started it.
             // Only the tracking passes through the throttler; the given task is not started here.
             // The result is piped to Task.CompletedTask, so callers do not get the tracked task
             // back.
@@ -65,6 +76,8 @@ namespace Lantenix.Common.Utilities
         public async Task Join(CancellationToken? cancellationToken = null)
         {
             var currentTry = 0;
+            // Tasks can be added while a round is running, so rounds repeat until neither this
+            // manager nor any child tracks tasks. Cancellation is only checked between rounds.
             // Rechecked on each pass because tasks can be added while a round of waiting runs; a
             // cancelled token ends the loop at the next pass, not during an ongoing wait.
             while (_childs.Any(child => child.HasBusyWorkers) || HasBusyWorkers)
@@ -88,6 +101,8 @@ namespace Lantenix.Common.Utilities
         {
             return _throttler.Throttle(() =>
                 {
+                    // Unwrap makes the tracked task end when the Task returned by toStart ends, not
+                    // when toStart merely returns it.
                     // StartNew with a Func<Task> yields a Task<Task>; Unwrap gives a task that
                     // completes only when the async work does, so Join waits for all of it.
                     // DenyChildAttach keeps tasks created inside from attaching to it.
@@ -113,8 +128,11 @@ namespace Lantenix.Common.Utilities
 
         private Task AddTask(Task task)
         {
+            // Keyed by Task.Id, so adding the same task twice keeps one entry.
             _backgroundTasks.AddOrUpdate(task.Id, task);
             _log.ThisSync(() => $"[{Id}] Task added: {task.Id} now {_backgroundTasks.Count} tasks").Trace();
+            // Not awaited. The entry stays until the task has been awaited, and HasBusyWorkers
+            // reports true until then.
             // Started without awaiting; it removes the entry after the task completes.
             RemoveTaskAfterCompletion(task).Ignore();
             return task;
@@ -134,6 +152,8 @@ namespace Lantenix.Common.Utilities
         private async Task GetTaskJoinTask(int iteration = 0)
         {
             var indentation = new string('.', iteration * 2);
+            // A snapshot, so tasks added during the wait are picked up by the recursive call below
+            // instead of changing this collection.
             // This is a snapshot; tasks added while waiting are picked up by the recursive call
             // below.
             ICollection<Task> tasks = _backgroundTasks.Values.ToArray();
@@ -149,6 +169,8 @@ namespace Lantenix.Common.Utilities
                 () =>
                     $"[{Id}]{indentation} Waiting for {tasks.Count} backgroundtasks with ids {tasks.Select(t => t.Id.ToString()).Join(", ")}").Trace();
             await Task.WhenAll(tasks);
+            // The removal continuation may not have run yet when WhenAll returns, so entries still
+            // present are removed here.
             // The removal continuations may not have run yet when WhenAll returns, so entries for
             // the awaited tasks can still be present. They are removed here so HasBusyWorkers does
             // not count them.
@@ -169,6 +191,8 @@ namespace Lantenix.Common.Utilities
             _log.ThisSync(
                     () => $"[{Id}]{indentation} Going to wait for new tasks")
                 .Trace();
+            // Recurses until a snapshot is empty. Each level adds two dots of indentation to the
+            // log lines.
             // Recursion ends only on a pass that finds no tracked tasks. For example, 3 tasks are
             // awaited at iteration 0 and 1 added meanwhile is awaited at iteration 1; iteration 2
             // finds none and returns.

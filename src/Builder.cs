@@ -23,6 +23,10 @@ public class Builder<TBuilder>
         _builder = builder;
     }
     
+    /// <summary>
+    /// Runs action for its side effects and returns the wrapped object so a call can be
+    /// chained.
+    /// </summary>
     public TBuilder With(Action action)
     {
         action();

@@ -5,6 +5,10 @@ using Lantenix.Common.ExtensionMethods;
 
 namespace Lantenix.Common.Utilities;
 
+/// <summary>
+/// Builds each missing value through the initializer on first request and keeps it until Clear
+/// is called.
+/// </summary>
 public class CacheWithInitializer<TKey, TItem>
 {
   private readonly Func<TKey, TItem> _initializer;
@@ -26,6 +30,9 @@ public class CacheWithInitializer<TKey, TItem>
     }
   }
 
+  /// <summary>
+  /// Returns the backing dictionary itself, so caller changes alter the cache.
+  /// </summary>
   public IDictionary<TKey, TItem> GetAll()
   {
     // Returns the live dictionary, not a copy.
@@ -43,11 +50,14 @@ public class CacheWithInitializer<TKey, TItem>
 
     lock (_lockObject)
     {
+      // Checked again under the lock because another thread may have added the key
+      // meanwhile.
       if (_items.TryGetValue(key, out item))
       {
         return item;
       }
 
+      // If the initializer throws, nothing is stored and the next request retries.
       // If the initializer throws, nothing is added, so a later call retries it.
       item = _initializer(key);
       _items.Add(key, item);

@@ -20,6 +20,11 @@ public class DualCheckLocking
         _asyncLock = asyncLock;
     }
 
+    /// <summary>
+    /// get runs once outside the lock as the fast path. On null it runs again under the lock,
+    /// so only one concurrent caller reaches orAdd. orAdd must make later get calls return
+    /// non-null, or each waiter runs it in turn.
+    /// </summary>
     public async Task<T> GetOrAdd<T>(Func<Task<T>> get, Func<Task<T>> orAdd) where T : class
     {
         var result = await get().ReturnOnAnyThread();
@@ -43,6 +48,10 @@ public class DualCheckLocking
         }
     }
 
+    /// <summary>
+    /// Same double check. execute must make shouldExecute return false afterwards, or each
+    /// waiting caller executes in turn.
+    /// </summary>
     public async Task ExecuteOnce(Func<Task<bool>> shouldExecute, Func<Task> execute)
     {
         if (!await shouldExecute().ReturnOnAnyThread())

@@ -3,6 +3,9 @@
  */
 namespace Lantenix.Common.Utilities;
 
+/// <summary>
+/// Readable names for small counts.
+/// </summary>
 public static class Exactly
 {
   public static int Once = 1;

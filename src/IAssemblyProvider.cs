@@ -5,6 +5,9 @@ using System.Reflection;
 
 namespace Lantenix.Common.Utilities;
 
+/// <summary>
+/// Supplies the assemblies that type searches look through.
+/// </summary>
 public interface IAssemblyProvider
 {
   ICollection<Assembly> Get();

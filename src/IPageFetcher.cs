@@ -3,6 +3,9 @@
  */
 namespace Lantenix.Common.Utilities;
 
+/// <summary>
+/// Supplies the total count and pages of PageSize items.
+/// </summary>
 public interface IPageFetcher<T>
 {
   int GetCount();

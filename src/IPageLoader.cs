@@ -3,6 +3,9 @@
  */
 namespace Lantenix.Common.Utilities;
 
+/// <summary>
+/// Loads up to maxItems items starting at startIndex.
+/// </summary>
 public interface IPageLoader<TTypeToLoad>
 {
   int GetMaxItemCount();

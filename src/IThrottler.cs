@@ -3,6 +3,9 @@
  */
 namespace Lantenix.Common.Utilities;
 
+/// <summary>
+/// Callers await Throttle and dispose the returned handle when finished.
+/// </summary>
 public interface IThrottler
 {
   Task<IDisposable> Throttle();

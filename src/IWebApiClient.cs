@@ -18,3 +18,10 @@ public interface IWebApiClient
 
   Task<string> Send(HttpMethod httpMethod, string url, object? body);
 }
+
+/// <summary>
+/// IWebApiClient for the class named by TUsedIn, so each user can be handed its own client.
+/// </summary>
+public interface IWebApiClient<TUsedIn> : IWebApiClient
+{
+}

@@ -12,6 +12,10 @@ using Lantenix.Common.ExtensionMethods;
 
 namespace Lantenix.Common.Utilities
 {
+/// <summary>
+/// Reading an item's Value resets its sliding expiry. Expired items are only swept after a
+/// GetOrAdd call.
+/// </summary>
 public class InMemorySlidingCache
 {
     private readonly ITimeProvider _timeProvider;
@@ -29,6 +33,8 @@ public class InMemorySlidingCache
     /// </summary>
     public void Add(object key, object value, Action<object> removalCallback, TimeSpan expirationTimeout)
     {
+        // Throws if the key is already present. removalCallback receives a RemovalArguments
+        // instance.
         _items.Add(key, CreateItem(value, removalCallback, expirationTimeout));
     }
     public object Get(object scope)
@@ -39,6 +45,8 @@ public class InMemorySlidingCache
 
     public T GetOrAdd<T>(object key, Func<T> valueRetriever, Action<RemovalArguments> removalCallback, TimeSpan expirationTimeout)
     {
+        // On a miss valueRetriever runs, and a null result throws with nothing stored. Reading
+        // Value here also resets the item's expiry.
         var value = (T)_items.GetOrAdd(key, item =>
         {
             var newValue = valueRetriever();
@@ -46,6 +54,7 @@ public class InMemorySlidingCache
             if (newValue is null) throw new InvalidOperationException();
             return CreateItem(newValue, removalCallback, expirationTimeout); 
         }).Value;
+        // The sweep runs on a background task after every call and is not awaited.
         // Each call queues an expiry sweep without waiting for it; the value is returned right
         // away.
         new TaskFactory().StartNew(InvalidateCache).ConfigureAwait(false);
@@ -67,6 +76,8 @@ public class InMemorySlidingCache
     {
         _notWhenBusy.Execute(() =>
         {
+            // Expired entries are materialized with ToArray before removal, so the dictionary is
+            // not enumerated while entries are removed.
             // ToArray collects the expired pairs before any removal, so the dictionary is not
             // changed while it is being enumerated.
             _items
@@ -99,6 +110,9 @@ public class InMemorySlidingCache
         }
 
         /// <summary>
+        /// Expired only when strictly more than the timeout has passed since the last read. For
+        /// example, with a 5 minute timeout and a read at t, the item expires just after
+        /// t+5min.
         /// The comparison is strictly greater. With a 5 minute timeout and last access at minute 0,
         /// the item is still live at minute 5 and expired just after.
         /// </summary>

@@ -32,9 +32,13 @@ namespace Lantenix.Common.Utilities
 
         private void Dispose(bool disposing)
         {
+            // The first call wins, so neither action runs twice even when Dispose and the
+            // finalizer race.
             // Interlocked.Exchange lets only the first caller through, so each action runs at most
             // once even with concurrent Dispose calls.
             if (Interlocked.Exchange(ref _isDisposed, 1) != 0) return;
+            // Only explicit Dispose runs managed cleanup. The finalizer runs just the unmanaged
+            // action.
             if (disposing)
             {
                 _disposeManaged();

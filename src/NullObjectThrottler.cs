@@ -11,6 +11,10 @@ namespace Lantenix.Common.Utilities
     {
         private Task<IDisposable> _null = Task.FromResult((IDisposable) new NullObjectDisposable());
 
+        /// <summary>
+        /// One completed task is shared by every call, so Throttle never waits and disposing its
+        /// result does nothing.
+        /// </summary>
         public Task<IDisposable> Throttle()
         {
             return _null;

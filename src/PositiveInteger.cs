@@ -10,6 +10,7 @@ public class PositiveInteger
 {
   public PositiveInteger(int index)
   {
+    // Zero passes; only negative values are rejected.
     Condition.Requires(index, nameof(index)).IsGreaterOrEqual(0);
     Value = index;
   }
@@ -28,6 +29,8 @@ public class PositiveInteger
       return true;
     }
 
+    // Exact type match: a subclass instance never equals a base instance holding the same
+    // Value.
     // The runtime types must match exactly, so a subclass instance never equals a base instance
     // with the same Value.
     return obj.GetType() == GetType() && Equals((PositiveInteger)obj);
@@ -51,6 +54,7 @@ public class PositiveInteger
 
   public static bool operator ==(PositiveInteger left, PositiveInteger right)
   {
+    // object.Equals gives true for two nulls, false for one, otherwise the override above.
     // The static Equals handles nulls: two nulls are equal, and one null is unequal.
     return Equals(left, right);
   }

@@ -4,6 +4,10 @@
  */
 namespace Lantenix.Common.Utilities;
 
+/// <summary>
+/// Builds GUIDs whose first six bytes grow with the date, so later dates sort after earlier
+/// ones.
+/// </summary>
 public class SequentialGuidProvider
 {
   private const int _numberOfSequenceBytes = 6;
@@ -18,6 +22,7 @@ public class SequentialGuidProvider
 
   public Guid GetGuidValue(DateTimeOffset value)
   {
+    // Dates outside the window get a fully random GUID, with no time ordering.
     // A timestamp outside the window gets a fully random Guid and is not ordered.
     if (value < _sequencePeriodStart || value >= _sequencePeriodeEnd)
     {
@@ -29,6 +34,9 @@ public class SequentialGuidProvider
 
   private long GetCurrentSequence(DateTimeOffset now)
   {
+    // Decimal keeps tick precision here; double would lose it above 2^53.
+    // The fraction is always below 1, so the result fits in six bytes. For example, the
+    // midpoint of the period gives 0.5 × 256^6 = 140737488355328.
     // This maps the elapsed fraction of the window onto 0 to 256^6. For example, a timestamp
     // halfway through gives 140737488355328. The decimal division keeps the fraction from
     // truncating to zero.
@@ -47,11 +55,15 @@ public class SequentialGuidProvider
 
   private static IEnumerable<byte> GetGuidBytes()
   {
+    // The last ten bytes come from a random GUID to make results unique within the same
+    // tick.
     return Guid.NewGuid().ToByteArray().Take(10);
   }
 
   private static IEnumerable<byte> GetSequenceBytes(long sequence)
   {
+    // Takes the six low-order bytes of the little-endian long and reverses them, so the
+    // most significant byte comes first.
     // On a little-endian machine this takes the six low-order bytes and reverses them, so the most
     // significant byte comes first.
     return BitConverter.GetBytes(sequence).Concat(new byte[_numberOfSequenceBytes]).Take(_numberOfSequenceBytes)

@@ -7,6 +7,9 @@ namespace Lantenix.Common.Utilities;
 
 public class SerializeToTraceStringFriendlyName : ISerializeToTraceString
 {
+  /// <summary>
+  /// Uses the runtime type, not T. A null value gives an empty string.
+  /// </summary>
   public string Serialize<T>(T value)
   {
     return value?.GetType().GetFriendlyName() ?? string.Empty;

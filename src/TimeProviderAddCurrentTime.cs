@@ -4,6 +4,10 @@
  */
 namespace Lantenix.Common.Utilities;
 
+/// <summary>
+/// Adds the current local time of day to the decorated clock. For example, a midnight date read
+/// at 14:30 becomes 14:30 on that day.
+/// </summary>
 public class TimeProviderAddCurrentTime : ITimeProvider
 {
   private readonly ITimeProvider _toDecorate;

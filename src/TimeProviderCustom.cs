@@ -3,6 +3,9 @@
  */
 namespace Lantenix.Common.Utilities;
 
+/// <summary>
+/// Returns whatever the supplied delegate yields, on every call.
+/// </summary>
 public class TimeProviderCustom : ITimeProvider
 {
   private readonly Func<DateTimeOffset> _custom;

@@ -3,6 +3,9 @@
  */
 namespace Lantenix.Common.Utilities;
 
+/// <summary>
+/// Local system time, including the local offset.
+/// </summary>
 public class TimeProviderNow : ITimeProvider
 {
   public DateTimeOffset Get()

@@ -9,6 +9,10 @@ using Lantenix.Common.ExtensionMethods;
 
 namespace Lantenix.Common.Utilities;
 
+/// <summary>
+/// Finds every exported type in the provided assemblies that can be assigned to the given type.
+/// Abstract classes and interfaces that derive from it are included.
+/// </summary>
 public class TypeProviderLoadedTypesOfType : ITypeProvider
 {
   private readonly IAssemblyProvider _assemblyProvider;
@@ -22,6 +26,8 @@ public class TypeProviderLoadedTypesOfType : ITypeProvider
 
   public ICollection<Type> Get()
   {
+    // IsAssignableFrom also accepts the searched type itself, so the later filter is what
+    // removes it.
     return GetAssemblies().SelectMany(GetExportedTypes).Where(IsOfCorrectType).Where(IsNotTheSameAsSpecifiedType)
       .ToList();
   }
@@ -35,6 +41,8 @@ public class TypeProviderLoadedTypesOfType : ITypeProvider
   {
     var types = new List<Type>();
 
+    // An assembly whose types cannot be read contributes an empty list and does not stop
+    // the whole search.
     // An assembly whose exported types cannot be read adds an empty list, so the rest of the scan
     // still completes.
     try
@@ -56,6 +64,8 @@ public class TypeProviderLoadedTypesOfType : ITypeProvider
 
   private bool IsDynamic(Assembly assembly)
   {
+    // Dynamic assemblies have a manifest module whose runtime type comes from
+    // System.Reflection.Emit.
     // Emitted assemblies have a manifest module whose runtime type is in System.Reflection.Emit,
     // and GetExportedTypes would fail on them.
     return assembly.ManifestModule.GetType().Namespace == "System.Reflection.Emit";

@@ -4,12 +4,17 @@
  */
 namespace Lantenix.Common.Utilities;
 
+/// <summary>
+/// Searches all loaded assemblies after the except-system decorator has filtered them.
+/// </summary>
 public class TypeProviderTypesFromAllAssemblies : ITypeProvider
 {
   private readonly ITypeProvider _instance;
 
   public TypeProviderTypesFromAllAssemblies(Type typesToFind)
   {
+    // The provider chain is built once per instance, and every call to Get queries it
+    // again.
     var assemblyProvider = new AssemblyProviderDecoratorExceptSystem(new AssemblyProviderAllLoaded());
     _instance = new TypeProviderLoadedTypesOfType(typesToFind, assemblyProvider);
   }
