@@ -51,9 +51,9 @@ namespace Lantenix.Common.Utilities
         {
             return Task.Factory.StartNew( async () => 
             {
-	            // Entries whose numeric LogLevel is below the configured minimum are dropped
-	            // before log() runs, so skipped entries cost no string building.
-	            if (levelOfCurrentLog < _minimalLogLevel) return;
+	            // Entries less severe than the configured minimum (a higher numeric LogLevel) are
+	            // dropped before log() runs, so skipped entries cost no string building.
+	            if (levelOfCurrentLog > _minimalLogLevel) return;
 	            // The file is opened and closed for every entry. Concurrent writes may therefore
 	            // contend for the same file.
 	            using (var sw = _logFile.AppendText())
