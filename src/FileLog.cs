@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace Lantenix.Common.Utilities
@@ -12,6 +13,7 @@ namespace Lantenix.Common.Utilities
     {
         private readonly FileInfo _logFile;
         private readonly LogLevel _minimalLogLevel;
+        private readonly SemaphoreSlim _writeLock = new SemaphoreSlim(1, 1);
 
         public FileLog(FileInfo logFile, LogLevel minimalLogLevel)
         {
@@ -54,10 +56,18 @@ namespace Lantenix.Common.Utilities
 	            // Entries less severe than the configured minimum (a higher numeric LogLevel) are
 	            // dropped before log() runs, so skipped entries cost no string building.
 	            if (levelOfCurrentLog > _minimalLogLevel) return;
-	            // The file is opened and closed for every entry. Concurrent writes may therefore
-	            // contend for the same file.
-	            using (var sw = _logFile.AppendText())
-		            await sw.WriteLineAsync(log());
+	            // The file is opened and closed for every entry, one entry at a time, so concurrent
+	            // writes do not open the file over each other.
+	            await _writeLock.WaitAsync();
+	            try
+	            {
+		            using (var sw = _logFile.AppendText())
+			            await sw.WriteLineAsync(log());
+	            }
+	            finally
+	            {
+		            _writeLock.Release();
+	            }
             }, TaskCreationOptions.DenyChildAttach| TaskCreationOptions.PreferFairness).Unwrap();
         }
     }

@@ -43,6 +43,16 @@ public class LoggingTests
     }
 
     [Fact]
+    public async Task FileLogKeepsEveryEntryOfConcurrentCalls()
+    {
+        var bothBuilding = new CountdownEvent(2);
+        var lines = await LinesWritten(LogLevel.Debug, log => Task.WhenAll(new[] { "first", "second" }.Select(entry =>
+            Task.Run(() => log.Error(() => { bothBuilding.Signal(); bothBuilding.Wait(TimeSpan.FromSeconds(1)); return entry; })))));
+
+        Assert.Equal(new[] { "first", "second" }, lines.OrderBy(line => line));
+    }
+
+    [Fact]
     public async Task TraceLogging_TraceLogWritesOnThePoolImmediateTraceLogOnTheCallerNullObjectLogNowhere()
     {
         var writer = new StringWriter();
