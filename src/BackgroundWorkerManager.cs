@@ -30,7 +30,7 @@ namespace Lantenix.Common.Utilities
         /// <summary>
         /// Per-instance number that only tags log lines.
         /// </summary>
-        public int Id { get; } = _i++;
+        public int Id { get; } = Interlocked.Increment(ref _i) - 1;
 
         private readonly BackgroundWorkerManager[] _childs;
         private readonly ILog _log;
@@ -131,8 +131,8 @@ namespace Lantenix.Common.Utilities
             // Keyed by Task.Id, so adding the same task twice keeps one entry.
             _backgroundTasks.AddOrUpdate(task.Id, task);
             _log.ThisSync(() => $"[{Id}] Task added: {task.Id} now {_backgroundTasks.Count} tasks").Trace();
-            // Not awaited. The entry stays until the task has been awaited, and HasBusyWorkers
-            // reports true until then.
+            // Not awaited. The entry stays until the task has ended, also by a fault or
+            // cancellation, and HasBusyWorkers reports true until then.
             // Started without awaiting; it removes the entry after the task completes.
             RemoveTaskAfterCompletion(task).Ignore();
             return task;
@@ -216,8 +216,14 @@ namespace Lantenix.Common.Utilities
 
         private async Task RemoveTaskAfterCompletion(Task task)
         {
-            await task.ReturnOnAnyThread();
-            RemoveTask(task);
+            try
+            {
+                await task.ReturnOnAnyThread();
+            }
+            finally
+            {
+                RemoveTask(task);
+            }
         }
 
         public void Dispose()

@@ -96,6 +96,19 @@ public class ConcurrencyTests
     }
 
     [Fact]
+    public async Task BackgroundWorkerManagerStopsTrackingAFaultedTask()
+    {
+        var manager = new BackgroundWorkerManager(Log, new NullObjectThrottler());
+
+        await manager.StartNew(() => throw new InvalidOperationException());
+        SpinWait.SpinUntil(() => !manager.HasBusyWorkers, TimeSpan.FromSeconds(5));
+
+        Assert.False(manager.HasBusyWorkers);
+        await manager.Join();
+        manager.Dispose();
+    }
+
+    [Fact]
     public async Task Throttling_SemaphoreThrottlerCapsHoldersAndTheExtensionsHoldASlotWhileRunning()
     {
         var throttler = new SemaphoreThrottler(new TimeProviderNow(), Log, new SemaphoreThrottlerOptions { MaxConcurrentTasks = 2 });
