@@ -1,6 +1,7 @@
 /*
  * Creates one value per key on first request with the supplied initializer and keeps it.
  */
+using System.Collections.Concurrent;
 using Lantenix.Common.ExtensionMethods;
 
 namespace Lantenix.Common.Utilities;
@@ -13,7 +14,7 @@ public class CacheWithInitializer<TKey, TItem>
 {
   private readonly Func<TKey, TItem> _initializer;
 
-  private readonly IDictionary<TKey, TItem> _items = new Dictionary<TKey, TItem>();
+  private readonly IDictionary<TKey, TItem> _items = new ConcurrentDictionary<TKey, TItem>();
 
   private readonly object _lockObject = new();
 
@@ -41,8 +42,8 @@ public class CacheWithInitializer<TKey, TItem>
 
   public TItem GetItem(TKey key)
   {
-    // This read skips the lock. The second lookup inside the lock stops two callers that both miss
-    // from running the initializer twice for one key.
+    // This read skips the lock, which the concurrent dictionary allows. The second lookup inside
+    // the lock stops two callers that both miss from running the initializer twice for one key.
     if (_items.TryGetValue(key, out var item))
     {
       return item;
@@ -70,6 +71,12 @@ public class CacheWithInitializer<TKey, TItem>
   {
     get => GetItem(key);
 
-    set => _items.AddOrUpdate(key, value);
+    set
+    {
+      lock (_lockObject)
+      {
+        _items.AddOrUpdate(key, value);
+      }
+    }
   }
 }

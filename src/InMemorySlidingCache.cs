@@ -5,6 +5,7 @@
  * starts; Add, Get and Remove never start one.
  */
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
@@ -19,7 +20,7 @@ namespace Lantenix.Common.Utilities
 public class InMemorySlidingCache
 {
     private readonly ITimeProvider _timeProvider;
-    private readonly IDictionary<object, Item> _items = new Dictionary<object, Item>();
+    private readonly IDictionary<object, Item> _items = new ConcurrentDictionary<object, Item>();
     private readonly NotWhenBusy _notWhenBusy = new NotWhenBusy();
 
     public InMemorySlidingCache(ITimeProvider timeProvider)

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using Lantenix.Common.Utilities;
 using Xunit;
 
@@ -32,6 +33,24 @@ public class CachingTests
         Assert.Throws<InvalidOperationException>(() => cache[1]);
         fail = false;
         Assert.Equal("ok", cache[1]);
+    }
+
+    [Fact]
+    public async Task CacheWithInitializerKeepsKeysSetAndInitializedFromSeveralThreads()
+    {
+        var cache = new CacheWithInitializer<int, int>(key => key * 2);
+
+        await Task.WhenAll(Enumerable.Range(0, 4).Select(thread => Task.Factory.StartNew(() =>
+        {
+            for (var key = thread; key < 200_000; key += 4)
+            {
+                if (thread % 2 == 0) cache[key] = key * 2;
+                else cache.GetItem(key);
+            }
+        }, TaskCreationOptions.LongRunning)));
+
+        Assert.Equal(200_000, cache.GetAll().Count);
+        Assert.All(cache.GetAll(), pair => Assert.Equal(pair.Key * 2, pair.Value));
     }
 
     [Fact]
@@ -71,6 +90,27 @@ public class CachingTests
         Assert.Equal("idle", removed.Take());
         Assert.Equal("r", cache.Get("read"));
         Assert.Null(cache.Get("idle"));
+    }
+
+    [Fact]
+    public void InMemorySlidingCacheSweepsExpiredEntriesWhileEntriesAreAdded()
+    {
+        var now = new DateTimeOffset(2026, 1, 1, 0, 0, 0, TimeSpan.Zero);
+        var cache = new InMemorySlidingCache(new TimeProviderCustom(() => now));
+        var removed = 0;
+        var added = 20_000;
+
+        for (var key = 0; key < 20_000; key++) cache.Add(key, key, _ => Interlocked.Increment(ref removed), TimeSpan.FromMinutes(1));
+        now = now.AddMinutes(2);
+        var adding = Stopwatch.StartNew();
+        Task.Factory.StartNew(() =>
+        {
+            while (Volatile.Read(ref removed) < 20_000 && adding.Elapsed < TimeSpan.FromSeconds(5))
+                cache.GetOrAdd(added, () => added++, _ => { }, TimeSpan.FromMinutes(1));
+        }, TaskCreationOptions.LongRunning).Wait();
+
+        Assert.Equal(20_000, removed);
+        Assert.All(Enumerable.Range(20_000, added - 20_000), key => Assert.Equal(key, cache.Get(key)));
     }
 
     [Fact]
