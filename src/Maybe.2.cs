@@ -132,7 +132,7 @@ namespace Lantenix.Common.Utilities
                 return 0;
             }
 
-            return Value.GetHashCode();
+            return Value?.GetHashCode() ?? 0;
         }
 
         /// <summary>
@@ -158,7 +158,7 @@ namespace Lantenix.Common.Utilities
                 return string.Empty;
             }
 
-            return Value.ToString();
+            return Value?.ToString() ?? string.Empty;
         }
 
         /// <summary>

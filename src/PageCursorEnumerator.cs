@@ -37,9 +37,9 @@ namespace Lantenix.Common.Utilities
                 return true;
             }
 
-            // Parking past the end keeps later calls returning false unless the count grows by
-            // more than one.
-            _position = _count + 1;
+            // Parking at the end keeps later calls returning false until the count grows, and then
+            // the first added item comes next.
+            _position = _count;
             return false;
         }
 
