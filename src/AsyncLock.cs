@@ -17,7 +17,7 @@ namespace Lantenix.Common.Utilities
     public class AsyncLock
     {
         private static int _instances;
-        private readonly int _instance = _instances++;
+        private readonly int _instance = Interlocked.Increment(ref _instances) - 1;
         private int _lockCount;
         /// <summary>
         /// With one slot there is one holder at a time and no reentrancy: a holder calling Lock
@@ -36,7 +36,7 @@ namespace Lantenix.Common.Utilities
             // Sequence number that only correlates the log lines of one acquisition.
             // Numbers this call as instance.count in the trace lines, so the before, inside and
             // released entries can be matched.
-            var lockCount = _lockCount++;
+            var lockCount = Interlocked.Increment(ref _lockCount) - 1;
             _log.This(() => $"[{_instance}.{lockCount}] | Before lock").Trace().Ignore();
             await _lockObject.WaitAsync().ReturnOnAnyThread();
             _log.This(() => $"[{_instance}.{lockCount}] > Inside lock").Trace().Ignore();
