@@ -13,7 +13,6 @@ namespace Lantenix.Common.Utilities
         /// </summary>
         public ICollection<Assembly> Get() => AppDomain.CurrentDomain.GetAssemblies()
             .Where(assembly => assembly != null)
-            .Select(assembly => assembly)
             .ToList();
     }
 }

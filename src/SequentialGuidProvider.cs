@@ -40,17 +40,15 @@ public class SequentialGuidProvider
     // This maps the elapsed fraction of the window onto 0 to 256^6. For example, a timestamp
     // halfway through gives 140737488355328. The decimal division keeps the fraction from
     // truncating to zero.
-    var result = (long)((now.Ticks - _sequencePeriodStart.Ticks) / (decimal)(_sequencePeriodeEnd - _sequencePeriodStart).Ticks
+    return (long)((now.Ticks - _sequencePeriodStart.Ticks) / (decimal)(_sequencePeriodeEnd - _sequencePeriodStart).Ticks
       * _maximumPermutations);
-    return result;
   }
 
   private static Guid GetGuid(long sequence)
   {
     var bytes = GetSequenceBytes(sequence).Concat(GetGuidBytes()).ToArray();
 
-    var guid = new Guid(bytes);
-    return guid;
+    return new Guid(bytes);
   }
 
   private static IEnumerable<byte> GetGuidBytes()

@@ -47,7 +47,7 @@ public class TypeProviderLoadedTypesOfType : ITypeProvider
     // still completes.
     try
     {
-      types = assembly.GetExportedTypes().Where(type => type != null).Select(type => type).ToList();
+      types = assembly.GetExportedTypes().Where(type => type != null).ToList();
     }
     catch (NotSupportedException)
     {

@@ -51,9 +51,8 @@ public class WebApiClient
 
   public async Task<T> Send<T>(HttpMethod httpMethod, string url, object? data)
   {
-    var deserializer = _jsonSerializer;
     var result = await Send(httpMethod, url, data);
-    return deserializer.Deserialize<T>(result);
+    return _jsonSerializer.Deserialize<T>(result);
   }
 
   public async Task<string> Send(HttpMethod httpMethod, string url, object? data)
