@@ -26,11 +26,11 @@ namespace Lantenix.Common.Utilities
         /// Shared by all instances; each new manager takes the next value as its Id, which tags its
         /// trace lines.
         /// </summary>
-        private static int _i;
+        private static int _instances;
         /// <summary>
         /// Per-instance number that only tags log lines.
         /// </summary>
-        public int Id { get; } = Interlocked.Increment(ref _i) - 1;
+        public int Id { get; } = Interlocked.Increment(ref _instances) - 1;
 
         private readonly BackgroundWorkerManager[] _childs;
         private readonly ILog _log;
@@ -207,10 +207,10 @@ namespace Lantenix.Common.Utilities
         {
             // This is false when the other removal path already took the entry; that case is
             // logged, not treated as an error.
-            var tryRemove = _backgroundTasks.TryRemove(task.Id, out _);
+            var removed = _backgroundTasks.TryRemove(task.Id, out _);
             var backgroundTasksCount = _backgroundTasks.Count;
             _log.ThisSync(() =>
-                    $"[{Id}] Backgroundtask ended: {task.Id} {(tryRemove ? "removed from list" : "not found in list")} {backgroundTasksCount} left")
+                    $"[{Id}] Backgroundtask ended: {task.Id} {(removed ? "removed from list" : "not found in list")} {backgroundTasksCount} left")
                 .Trace();
         }
 

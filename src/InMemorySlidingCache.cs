@@ -38,17 +38,17 @@ public class InMemorySlidingCache
         // instance.
         _items.Add(key, CreateItem(value, removalCallback, expirationTimeout));
     }
-    public object Get(object scope)
+    public object Get(object key)
     {
         // Reading Value resets the entry's idle timer.
-        return _items.ValueOrDefault(scope)?.Value;
+        return _items.ValueOrDefault(key)?.Value;
     }
 
     public T GetOrAdd<T>(object key, Func<T> valueRetriever, Action<RemovalArguments> removalCallback, TimeSpan expirationTimeout)
     {
         // On a miss valueRetriever runs, and a null result throws with nothing stored. Reading
         // Value here also resets the item's expiry.
-        var value = (T)_items.GetOrAdd(key, item =>
+        var value = (T)_items.GetOrAdd(key, _ =>
         {
             var newValue = valueRetriever();
             // A null from valueRetriever throws, and no item is created.
@@ -90,10 +90,10 @@ public class InMemorySlidingCache
         });
     }
 
-    private void RemoveKeyValuePair(KeyValuePair<object, Item> obj)
+    private void RemoveKeyValuePair(KeyValuePair<object, Item> pair)
     {
-        _items.Remove(obj.Key);
-        obj.Value.RemovalCallback(new RemovalArguments(obj.Key, obj.Value.Value));
+        _items.Remove(pair.Key);
+        pair.Value.RemovalCallback(new RemovalArguments(pair.Key, pair.Value.Value));
     }
 
     private class Item

@@ -38,7 +38,7 @@ namespace Lantenix.Common.Utilities
 
         public override string ToString()
         {
-            return _items.Select(arg => $"{arg}").Join("\n");
+            return _items.Select(item => $"{item}").Join("\n");
         }
 
         public MostRecentList<T> Append(T item)

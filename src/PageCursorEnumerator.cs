@@ -28,9 +28,9 @@ namespace Lantenix.Common.Utilities
         public bool MoveNext()
         {
             // Calls GetCount() on every MoveNext.
-            var _count = _pageCursor.__.GetCount();
+            var count = _pageCursor.__.GetCount();
 
-            if (_position < _count)
+            if (_position < count)
             {
                 Current = _pageCursor.__.GetItem(new PositiveInteger(_position).AsNonNullable<PositiveInteger>());
                 _position++;
@@ -39,7 +39,7 @@ namespace Lantenix.Common.Utilities
 
             // Parking at the end keeps later calls returning false until the count grows, and then
             // the first added item comes next.
-            _position = _count;
+            _position = count;
             return false;
         }
 

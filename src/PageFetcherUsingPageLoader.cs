@@ -52,6 +52,6 @@ namespace Lantenix.Common.Utilities
         /// <summary>
         /// E.g. with page size 25, page 3 starts at item 75.
         /// </summary>
-        private int GetFirstIndexOfPage(PositiveInteger pageindex) => PageSize * pageindex.Value;
+        private int GetFirstIndexOfPage(PositiveInteger pageIndex) => PageSize * pageIndex.Value;
     }
 }

@@ -12,19 +12,19 @@ namespace Lantenix.Common.Utilities
             IReadOnlyCollection<T> target,
             IEqualityComparer<T> comparer = null)
         {
-            var comparer1 = comparer ?? EqualityComparer<T>.Default;
+            var equalityComparer = comparer ?? EqualityComparer<T>.Default;
 
             // Join pairs each source item with every equal target, so duplicates give several
             // pairs, e.g. one source and two equal targets give two matches.
             return new MatchCollectionsResult<T>(
                 source.Join(target,
-                        x1 => x1,
-                        x2 => x2,
-                        (arg1, arg2) => (arg1, arg2),
-                        comparer1)
+                        sourceItem => sourceItem,
+                        targetItem => targetItem,
+                        (sourceItem, targetItem) => (sourceItem, targetItem),
+                        equalityComparer)
                     .ToArray(),
-                source.Except(target, comparer1).ToArray(),
-                target.Except(source, comparer1).ToArray());
+                source.Except(target, equalityComparer).ToArray(),
+                target.Except(source, equalityComparer).ToArray());
         }
     }
 }

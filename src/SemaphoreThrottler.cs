@@ -98,19 +98,19 @@ namespace Lantenix.Common.Utilities
             // The first pass waits zero time, so an already free slot ends the drain at once
             // without sleeping.
             var (wait, sleepDelay) = (true, TimeSpan.Zero);
-            var r = false;
+            var entered = false;
 
             // The options callback decides after each failed attempt whether to keep waiting and
             // for how long the next attempt may block.
-            for (; r == false && wait; (wait, sleepDelay) = !r ? _options.WaitForGracefulExit(start) : (false, TimeSpan.Zero))
+            for (; entered == false && wait; (wait, sleepDelay) = !entered ? _options.WaitForGracefulExit(start) : (false, TimeSpan.Zero))
             {
                 _log.This(() => $"Disposing throttler while still tasks in queue, waiting for graceful exit")
                     .Debug();
                 // Getting a slot only proves one slot is free, not that every running task has
                 // finished.
-                r = _semaphoreSlim.Wait(sleepDelay);
+                entered = _semaphoreSlim.Wait(sleepDelay);
 
-                if (r)
+                if (entered)
                 {
                     _log.This(() => $"Graceful exit succesfully completed after {_timeProvider.Get() - start} throttler while still tasks in queue, waiting for graceful exit")
                         .Debug();
@@ -120,7 +120,7 @@ namespace Lantenix.Common.Utilities
                 }
             }
 
-            if (!r)
+            if (!entered)
             {
                 _log.This(() => $"Disposing throttler while still tasks in queue. Waited {_timeProvider.Get() - start} for graceful exit, but there are still tasks in the queue.")
                     .Warning();

@@ -18,13 +18,13 @@ public class SequentialGuidProvider
 
   private static readonly DateTimeOffset _sequencePeriodStart = new(2011, 11, 15, 0, 0, 0, TimeSpan.Zero);
 
-  private static readonly DateTimeOffset _sequencePeriodeEnd = new(2100, 1, 1, 0, 0, 0, TimeSpan.Zero);
+  private static readonly DateTimeOffset _sequencePeriodEnd = new(2100, 1, 1, 0, 0, 0, TimeSpan.Zero);
 
   public Guid GetGuidValue(DateTimeOffset value)
   {
     // Dates outside the window get a fully random GUID, with no time ordering.
     // A timestamp outside the window gets a fully random Guid and is not ordered.
-    if (value < _sequencePeriodStart || value >= _sequencePeriodeEnd)
+    if (value < _sequencePeriodStart || value >= _sequencePeriodEnd)
     {
       return Guid.NewGuid();
     }
@@ -40,7 +40,7 @@ public class SequentialGuidProvider
     // This maps the elapsed fraction of the window onto 0 to 256^6. For example, a timestamp
     // halfway through gives 140737488355328. The decimal division keeps the fraction from
     // truncating to zero.
-    return (long)((now.Ticks - _sequencePeriodStart.Ticks) / (decimal)(_sequencePeriodeEnd - _sequencePeriodStart).Ticks
+    return (long)((now.Ticks - _sequencePeriodStart.Ticks) / (decimal)(_sequencePeriodEnd - _sequencePeriodStart).Ticks
       * _maximumPermutations);
   }
 
