@@ -58,7 +58,7 @@ public class DualCheckLocking
         {
             _log.This(() => "returned due to shouldExecute=false").Trace().Ignore();
             return;
-        };
+        }
 
         using (await _asyncLock.Lock().ReturnOnAnyThread())
         {

@@ -32,7 +32,7 @@ namespace Lantenix.Common.Utilities
         {
             // log() runs on the pool thread, so any exception it throws faults the returned task
             // instead of being thrown to the caller.
-            return Task.Factory.StartNew(() => { @where(log()); },
+            return Task.Factory.StartNew(() => { where(log()); },
                 TaskCreationOptions.DenyChildAttach |
                 TaskCreationOptions.PreferFairness);
         }
