@@ -51,7 +51,7 @@ namespace Lantenix.Common.Utilities
         /// <summary>
         /// Returns an object whose Else runs only when this branch did not.
         /// </summary>
-        public Maybe<T>.IElse IfIsEmptyThen(Action actionToExecute) =>
+        public IElse IfIsEmptyThen(Action actionToExecute) =>
             IfIsEmptyThenReturn(() =>
             {
                 actionToExecute();
@@ -61,7 +61,7 @@ namespace Lantenix.Common.Utilities
         /// <summary>
         /// When a value is present the function is skipped and the else branch decides the result.
         /// </summary>
-        public Maybe<T>.IElse<TResult> IfIsEmptyThenReturn<TResult>(Func<TResult> funcToExecute)
+        public IElse<TResult> IfIsEmptyThenReturn<TResult>(Func<TResult> funcToExecute)
         {
             if (HasValue)
             {
@@ -81,14 +81,14 @@ namespace Lantenix.Common.Utilities
             return Value;
         }
 
-        public Maybe<T>.IElse IfHasValueThen(Action<T> actionToExecute) =>
+        public IElse IfHasValueThen(Action<T> actionToExecute) =>
             IfHasValueThenReturn(obj =>
             {
                 actionToExecute(obj);
                 return new object();
             });
 
-        public Maybe<T>.IElse<TResult> IfHasValueThenReturn<TResult>(Func<T, TResult> funcToExecute)
+        public IElse<TResult> IfHasValueThenReturn<TResult>(Func<T, TResult> funcToExecute)
         {
             if (!HasValue)
             {
@@ -145,7 +145,7 @@ namespace Lantenix.Common.Utilities
                 return !other.HasValue;
             }
 
-            return other.HasValue && object.Equals(this.Value, other.Value);
+            return other.HasValue && object.Equals(Value, other.Value);
         }
 
         /// <summary>
@@ -174,7 +174,7 @@ namespace Lantenix.Common.Utilities
                     throw new InvalidOperationException();
                 }
 
-                return (T) this._value;
+                return (T)_value;
             }
         }
 
@@ -189,14 +189,14 @@ namespace Lantenix.Common.Utilities
         /// Returned when the if-branch was skipped, so the else action runs. Else gives back
         /// default(TResult).
         /// </summary>
-        private class ElseResult<TResult> : Maybe<T>.IElse<TResult>
+        private class ElseResult<TResult> : IElse<TResult>
         {
             public TResult ElseReturn(Func<TResult> elseAction)
             {
                 return elseAction();
             }
 
-            public void Else(System.Action elseAction)
+            public void Else(Action elseAction)
             {
                 ElseReturn(() =>
                 {
@@ -209,7 +209,7 @@ namespace Lantenix.Common.Utilities
         /// <summary>
         /// Returned when the if-branch ran; it keeps that result and ignores every else action.
         /// </summary>
-        private class EndResult<TResult> : Maybe<T>.IElse<TResult>
+        private class EndResult<TResult> : IElse<TResult>
         {
             private readonly TResult _ifResult;
 
@@ -223,7 +223,7 @@ namespace Lantenix.Common.Utilities
                 return _ifResult;
             }
 
-            public void Else(System.Action elseAction)
+            public void Else(Action elseAction)
             {
             }
         }
@@ -233,7 +233,7 @@ namespace Lantenix.Common.Utilities
             void Else(Action elseAction);
         }
 
-        public interface IElse<TResult> : Maybe<T>.IElse
+        public interface IElse<TResult> : IElse
         {
             TResult ElseReturn(Func<TResult> elseAction);
         }
